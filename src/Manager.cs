@@ -4,7 +4,6 @@ using HarmonyLib;
 using MelonLoader;
 using ModThatIsNotMod;
 using UnityEngine;
-using UnityEngine.Rendering;
 using StressLevelZero.Rig;
 using StressLevelZero.Interaction;
 using StressLevelZero.Data;
