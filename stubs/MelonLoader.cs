@@ -70,13 +70,14 @@ namespace MelonLoader {
 		//The saved values, a line each: "entry = value"
 		public string FilePath => Path.Combine("UserData", Identifier + ".cfg");
 		public string Identifier { get; }
+		Dictionary<string, string> saved;
 
 		public MelonPreferences_Category(string identifier) {
 			Identifier = identifier;
+			saved = File.Exists(FilePath) ? File.ReadLines(FilePath).Select(line => line.Split(" = ")).ToDictionary(pair => pair[0], pair => pair[1]) : new Dictionary<string, string>();
 		}
 		public MelonPreferences_Entry<T> CreateEntry<T>(string identifier, T default_value) {
-			var saved = File.Exists(FilePath) ? File.ReadLines(FilePath).Select(line => line.Split(" = ")).FirstOrDefault(pair => pair[0] == identifier) : null;
-			T value = saved == null ? default_value : typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), saved[1]) : (T)Convert.ChangeType(saved[1], typeof(T), CultureInfo.InvariantCulture);
+			T value = !saved.TryGetValue(identifier, out var text) ? default_value : typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), text) : (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
 			var entry = new MelonPreferences_Entry<T> { Category = this, Value = value };
 			entries[identifier] = entry;
 			return entry;

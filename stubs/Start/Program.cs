@@ -101,8 +101,9 @@ static class Program {
 	static string Show(MenuElement element) => element.name + (element.value == null ? "" : " = " + element.value);
 
 	static List<string> State() {
+		var rig = Rig;
 		var lines = new List<string>();
-		foreach(var hand in new[] { Rig.physicsRig.leftHand, Rig.physicsRig.rightHand }) {
+		foreach(var hand in new[] { rig.physicsRig.leftHand, rig.physicsRig.rightHand }) {
 			var shooter = hand.GetComponent<WebShooter>();
 			var joint = shooter._WebJoint;
 			var physHand = hand.physHand;
@@ -111,11 +112,11 @@ static class Program {
 			lines.Add($"{hand.gameObject.name}: shoot sounds {shooter._WebShootSource.timesPlayed}, release sounds {shooter._WebReleaseSource.timesPlayed}");
 			lines.Add($"{hand.gameObject.name}: forces +({physHand.xPosForce}, {physHand.yPosForce}, {physHand.zPosForce}) -({physHand.xNegForce}, {physHand.yNegForce}, {physHand.zNegForce}), newton damp {physHand.newtonDamp}, dampening {physHand.dampening}, ang dampening {physHand.angDampening}, max torque {physHand.maxTorque}, low friction {physHand.lowFriction.name}");
 		}
-		lines.Add($"rig: max acceleration {Rig.ControllerRig.maxAcceleration}, max velocity {Rig.ControllerRig.maxVelocity}");
-		lines.Add($"regen: wait {Rig.playerHealth.wait_Regen_t:0.###}, duration {Rig.playerHealth.totalRegenDuration:0.###}");
+		lines.Add($"rig: max acceleration {rig.ControllerRig.maxAcceleration}, max velocity {rig.ControllerRig.maxVelocity}");
+		lines.Add($"regen: wait {rig.playerHealth.wait_Regen_t:0.###}, duration {rig.playerHealth.totalRegenDuration:0.###}");
 		var grips = UnityEngine.Object.FindObjectsOfType<Grip>();
 		lines.Add($"sticky grips enabled: {grips.Count(grip => grip.interactionEnabled)} of {grips.Length}");
-		lines.Add($"pelvis velocity: {Rig.physicsRig.physBody.rbPelvis.velocity}");
+		lines.Add($"pelvis velocity: {rig.physicsRig.physBody.rbPelvis.velocity}");
 		return lines;
 	}
 }
