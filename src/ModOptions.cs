@@ -139,8 +139,8 @@ namespace Spiderman {
 				mult = 1;
 			}
 
-			PlayerScripts._RigManager.playerHealth.wait_Regen_t = 3 * mult;
-			PlayerScripts._RigManager.playerHealth.totalRegenDuration = 10 * mult;
+			PlayerScripts._RigManager.playerHealth.wait_Regen_t = PlayerScripts._BaseRegenWait * mult;
+			PlayerScripts._RigManager.playerHealth.totalRegenDuration = PlayerScripts._BaseRegenDur * mult;
 		}
 		public static void ApplyStickyHands() {
 			PlayerScripts._HandL.lowFriction = _StickyHands ? PlayerScripts._HandL._highFriction : PlayerScripts._BaseLowFriction;
