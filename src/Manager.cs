@@ -80,7 +80,7 @@ namespace Spiderman {
 			MelonCoroutines.Start(CreateSpiderGrips());
 		}
 		static IEnumerator CreateSpiderGrips() {
-			if((int)ModOptions._StickyBatch <= 0) {
+			if(ModOptions._StickyBatch <= 0) {
 				yield break;
 			}
 
@@ -98,7 +98,7 @@ namespace Spiderman {
 					try { HandleGrip(col); }
 					catch { }
 
-					if(count >= (int)ModOptions._StickyBatch) {
+					if(count >= ModOptions._StickyBatch) {
 						count = 0;
 						yield return null;
 					} else count++;

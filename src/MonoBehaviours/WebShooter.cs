@@ -153,7 +153,7 @@ namespace Spiderman.MonoBehaviours {
 			SetLinearLimit(_WebJoint, hitInfo.distance, 1);
 
 			var hitMass = hitBody ? Mathf.Max(1, hitBody.mass) * 10 : 10;
-			var forceMult = ModOptions._PullyRopes ? 500 * (float)ModOptions._WebPullStrength : 1;
+			var forceMult = ModOptions._PullyRopes ? 500 * ModOptions._WebPullStrength : 1;
 			SetSpringLimit(_WebJoint, 500000000, 500000 * hitMass * ModOptions._WebPullStrength);
 			SetSpringDrive(_WebJoint, 50 * forceMult, 500, 1000);
 
